@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace WP_Auto_Links
+{
+    public partial class App : Application
+    {
+    }
+}
