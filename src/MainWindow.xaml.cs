@@ -57,7 +57,7 @@ namespace WP_Auto_Links
         {
 
                 SaveFileDialog saveFileDialog = new SaveFileDialog();
-                saveFileDialog.Filter = "Zip File (.zip)|.zip";
+                saveFileDialog.Filter = "Zip File (.zip)|*.zip";
 
                if(saveFileDialog.ShowDialog() == true)
                {

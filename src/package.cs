@@ -143,7 +143,7 @@ namespace WP_Auto_Links
 "\n" + @"define('PLB2_IFRAME_WIDTH', '"+ frameWidth +@"');  " +
 "\n" + @"define('PLB2_IFRAME_URL', '"+ EscapePhp(frameUri) +@"');  " +
 "\n" + @"define('PLB2_IFRAME_FRAMEBORDER', '"+ frameBorder +@"');  " +
-"\n" + @"define('PLB2_IFRAME_SCROLLING', '"+ frameScrolling +@"');  " +
+"\n" + @"define('PLB2_IFRAME_SCROLLING', '"+ scrolling +@"');  " +
 "\n" + @"If(!class_exists('plb2_core')): " +
 "\n" + @"    require_once('core/plb.core.php'); " + 
 "\n" + @"    $plb2 = new plb2_core(); " +
