@@ -71,24 +71,20 @@ namespace WP_Auto_Links
         }
 
         /// <summary>
-        /// Any write failure is swallowed here, so BuildPlugIn still zips and reports success even
-        /// when the PHP file is missing.
+        /// A write failure reaches BuildPlugIn, which reports it instead of zipping the plugin
+        /// without its PHP file.
         /// </summary>
         private void BuildMainFile(string filePath, string fileName)
         {
             string mainFile = GetMainFile();
 
-            try
-            {
-                FileStream fileStream = new FileStream(filePath + fileName + ".php", FileMode.Create);
-                StreamWriter streamWriter = new StreamWriter(fileStream);
+            FileStream fileStream = new FileStream(filePath + fileName + ".php", FileMode.Create);
+            StreamWriter streamWriter = new StreamWriter(fileStream);
 
-                streamWriter.Write(mainFile);
-                streamWriter.Flush();
-                streamWriter.Close();
-                fileStream.Close();
-            }
-            catch {}
+            streamWriter.Write(mainFile);
+            streamWriter.Flush();
+            streamWriter.Close();
+            fileStream.Close();
         }
 
         //escapes a value for use inside a single quoted PHP string
@@ -197,9 +193,11 @@ namespace WP_Auto_Links
         }
         private void BuildZipFile(string directoryPath, string savePath)
         {
-            ZipFile zip = new ZipFile();
-            zip.AddDirectory(directoryPath);
-            zip.Save(savePath);
+            using (ZipFile zip = new ZipFile())
+            {
+                zip.AddDirectory(directoryPath);
+                zip.Save(savePath);
+            }
         }
 
         public string BuildPlugIn()
