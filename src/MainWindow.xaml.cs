@@ -65,7 +65,7 @@ namespace WP_Auto_Links
                     // buttonGeneratePlugin_Click requests cancellation instead of starting another
                     // run.
                     buttonGeneratePlugin.Content = "Cancel";
-                    progressBarMain.IsIndeterminate = true; ;
+                    progressBarMain.IsIndeterminate = true;
                     // SafeFileName is the bare name, such as "myplugin.zip", and becomes the
                     // plugin folder and PHP file name. FileName is the full path the zip is saved
                     // to.
